@@ -1,0 +1,5 @@
+namespace App_CyviRix.Models;
+
+class Modelos
+{
+}

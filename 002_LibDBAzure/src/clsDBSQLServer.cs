@@ -1,0 +1,50 @@
+using System;
+using System.Data;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace LibDBAzure{
+    public class clsDBSQLServer{
+
+        private static string urlBase="https://sqlgateway.example";
+       
+        private static string urlGetData="https://dbfunctions.example/api/SQLServerGetData";
+
+        public static clsResponse GetData(string server, string dbname, string sql, string format="json"){
+            clsResponse resp = new clsResponse();
+            try{
+                using(var client = new System.Net.WebClient())
+                {
+                    client.Headers.Add(HttpRequestHeader.ContentType, "application/json");
+                    var url = urlBase + "/sqlserver/getdata";
+                    
+                    url = "https://dbfunctions.example/api/SQLServerGetData";
+                    
+                    var body = JsonConvert.SerializeObject(new clsRequest() { server = server, dbname = dbname, sql = sql, format = format, token = WelvoRix.Tokens.GenerateTokenBasico() });
+
+                    byte[] Data = Encoding.UTF8.GetBytes(body);
+                    byte[] retorno = client.UploadData(url, "POST", Data);
+                    
+                    resp= JsonConvert.DeserializeObject<clsResponse>(Encoding.UTF8.GetString(retorno));
+
+                    
+                }
+                
+            }catch(Exception ex){
+                //Si ocrrre un error, lo termina y devuelve la respuesta que viene...
+                Console.WriteLine(ex.Message);
+            }
+            
+            
+            
+            
+            return resp; 
+
+        }
+    }
+
+    
+
+
+}
