@@ -12,7 +12,7 @@ namespace LibDBAzure
     public class clsDBMySQL
     {
         
-        private static string urlBase = "https://dbgateway.example";
+        private static string urlBase = Environment.GetEnvironmentVariable("DBGATEWAY_URL") ?? "https://dbgateway.example";
 
         public static string Version = "LighSailConCloudflare2";  //La versión es para poderla identificar en puntos del listado, por ejemplo en  inserts updates y sesions.
 
@@ -27,7 +27,7 @@ namespace LibDBAzure
                 {
                     client.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                     var url = urlBase + "/mysql/getdata";
-                    var body = JsonConvert.SerializeObject(new clsRequest() { server = server, dbname = dbname, sql = sql, format = format, token = WelvoRix.Tokens.GenerateTokenBasico() });
+                    var body = JsonConvert.SerializeObject(new clsRequest() { server = server, dbname = dbname, sql = sql, format = format, token = WelvoRix.clsEncriptarAes.CrearToken() });
 
                     byte[] Data = Encoding.UTF8.GetBytes(body);
                     byte[] retorno = client.UploadData(url, "POST", Data);

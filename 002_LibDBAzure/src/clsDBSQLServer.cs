@@ -9,7 +9,7 @@ namespace LibDBAzure{
 
         private static string urlBase="https://sqlgateway.example";
        
-        private static string urlGetData="https://dbfunctions.example/api/SQLServerGetData";
+        private static string urlGetData=Environment.GetEnvironmentVariable("DBFUNCTIONS_URL") ?? "https://dbfunctions.example/api/SQLServerGetData";
 
         public static clsResponse GetData(string server, string dbname, string sql, string format="json"){
             clsResponse resp = new clsResponse();
@@ -19,9 +19,9 @@ namespace LibDBAzure{
                     client.Headers.Add(HttpRequestHeader.ContentType, "application/json");
                     var url = urlBase + "/sqlserver/getdata";
                     
-                    url = "https://dbfunctions.example/api/SQLServerGetData";
+                    url = urlGetData;
                     
-                    var body = JsonConvert.SerializeObject(new clsRequest() { server = server, dbname = dbname, sql = sql, format = format, token = WelvoRix.Tokens.GenerateTokenBasico() });
+                    var body = JsonConvert.SerializeObject(new clsRequest() { server = server, dbname = dbname, sql = sql, format = format, token = WelvoRix.clsEncriptarAes.CrearToken() });
 
                     byte[] Data = Encoding.UTF8.GetBytes(body);
                     byte[] retorno = client.UploadData(url, "POST", Data);

@@ -23,7 +23,7 @@ namespace LibDBAzure
 
         public bool ValidarRequest()
         {
-            bool sret = WelvoRix.Tokens.ValidarTokenBasico(this.token);
+            bool sret = WelvoRix.clsEncriptarAes.ValToken(this.token);
             
             return sret;
 

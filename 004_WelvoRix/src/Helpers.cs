@@ -47,7 +47,7 @@ namespace WelvoRix
             {
                 using (WebClient wc = new WebClient())
                 {
-                    string url = "https://iplookup.example/api/getip";
+                    string url = (Environment.GetEnvironmentVariable("IPLOOKUP_URL") ?? "https://iplookup.example") + "/api/getip";
                     resp = wc.DownloadString(url);
                 }
             }
@@ -66,7 +66,7 @@ namespace WelvoRix
             try
             {
                 RAMWebClient wc = new RAMWebClient();
-                string url = "https://iplookup.example/api/getip";
+                string url = (Environment.GetEnvironmentVariable("IPLOOKUP_URL") ?? "https://iplookup.example") + "/api/getip";
                 resp = await wc.DownloadStringAsync(url);
             }
             catch (Exception)
@@ -412,7 +412,7 @@ namespace WelvoRix
             {
                 using (WebClient wc = new WebClient())
                 {
-                    string url = "https://countrylookup.example/helpers/getpais";
+                    string url = (Environment.GetEnvironmentVariable("COUNTRYLOOKUP_URL") ?? "https://countrylookup.example") + "/helpers/getpais";
                     // Only the first element of the returned array is read.
                     JObject jsonpais = JObject.FromObject(JArray.Parse(wc.DownloadString(url))[0]);
 
@@ -491,7 +491,7 @@ namespace WelvoRix
 
         public static string NombreDia(int Dia)
         {
-            if (Dia > 6)
+            if (Dia > 7)
             {
                 return "";
             }
@@ -502,7 +502,7 @@ namespace WelvoRix
             }
 
             // DayNames starts at index 0, so Dia 1 gives the first name in the culture's list.
-            // Inputs outside 1..6 return "".
+            // Inputs outside 1..7 return "".
             return new CultureInfo("es-HN").DateTimeFormat.DayNames[Dia-1];
         }
 

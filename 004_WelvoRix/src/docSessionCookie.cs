@@ -7,7 +7,7 @@ namespace WelvoRix
     {
         public docSessionCookie()
         {
-            this.id = Tokens.GetRecordLocatorFecha();
+            this.id = Helpers.GetRecordLocatorFecha();
             this.TipoClase = TipoClaseCosmos;
         }
 

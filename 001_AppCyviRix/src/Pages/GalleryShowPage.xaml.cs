@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Views;
-using CommunityToolkit.Maui.Core.Primitives;
 
 namespace App_CyviRix.Pages;
 

@@ -1,5 +1,4 @@
 using App_CyviRix.Data;
-using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Maui.Views;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,7 @@
+namespace WelvoRix
+{
+    public interface INotifyBase
+    {
+        bool IsChanged { get; set; }
+    }
+}
