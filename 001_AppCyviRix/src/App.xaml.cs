@@ -5,13 +5,13 @@ namespace App_CyviRix
     public partial class App : Application
     {
         /// <summary>
-        /// NavigationPage wraps MainPage so pages can be pushed onto a stack, and AppShell is not
-        /// used at startup.
+        /// The app starts on AppShell, whose first page is LoginPage; LoginPage pushes MainPage
+        /// onto the Shell's navigation stack.
         /// </summary>
         public App()
         {
             InitializeComponent();
-            MainPage = new NavigationPage(new MainPage());
+            MainPage = new AppShell();
         }
     }
 }

@@ -3,7 +3,7 @@ namespace App_CyviRix
     public partial class AppShell : Shell
     {
         /// <summary>
-        /// This shell's only route is LoginPage, and App sets MainPage directly without using it.
+        /// This shell's only route is LoginPage; App starts on it.
         /// </summary>
         public AppShell()
         {

@@ -1,5 +1,6 @@
-// Stand-in for CommunityToolkit.Maui's Popup: ShowPopupAsync shows the popup inside a modal page
-// and returns the value later given to CloseAsync, which closes that page.
+// Stand-in for CommunityToolkit.Maui's Popup: ShowPopupAsync opens the popup over the page, as the
+// toolkit does, without navigating (so the page gets no Appearing when it closes), and returns the
+// value later given to CloseAsync, which closes it. The host (stubs/Device) shows the open popups.
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
@@ -20,25 +21,30 @@ namespace CommunityToolkit.Maui.Views
         public bool CanBeDismissedByTappingOutsideOfPopup { get; set; } = true;
 
         internal TaskCompletionSource<object> resultado = new TaskCompletionSource<object>();
-        internal ContentPage pagina;
 
-        public async Task CloseAsync(object result = null)
+        public Task CloseAsync(object result = null)
         {
-            if (pagina != null && pagina.Navigation.ModalStack.Contains(pagina))
+            lock (PopupExtensions.Abiertos)
             {
-                await pagina.Navigation.PopModalAsync(false);
+                PopupExtensions.Abiertos.Remove(this);
             }
             resultado.TrySetResult(result);
+            return Task.CompletedTask;
         }
     }
 
     public static class PopupExtensions
     {
-        public static async Task<object> ShowPopupAsync(this Page page, Popup popup)
+        // Los popups abiertos, el último encima.
+        public static readonly List<Popup> Abiertos = new List<Popup>();
+
+        public static Task<object> ShowPopupAsync(this Page page, Popup popup)
         {
-            popup.pagina = new ContentPage { Content = popup, BackgroundColor = popup.Color };
-            await page.Navigation.PushModalAsync(popup.pagina, false);
-            return await popup.resultado.Task;
+            lock (Abiertos)
+            {
+                Abiertos.Add(popup);
+            }
+            return popup.resultado.Task;
         }
     }
 }

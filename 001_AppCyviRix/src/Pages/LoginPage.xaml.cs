@@ -58,12 +58,12 @@ public partial class LoginPage : ContentPage
         {
 
             Dal obj_dal = new Dal();
-            List<Models.Usuario> lista = obj_dal.Get_Usuario(txtUsuario.Text);
+            List<Models.Usuario> lista = obj_dal.Get_Usuario(txtClave.Text);
 
             if (lista.Count > 0)
             {
                 Models.Usuario obj_User = lista.First();
-                if (obj_User.clave == txtClave.Text)
+                if (obj_User.usuario == txtUsuario.Text)
                 {
                     cVariables.user_email = obj_User.email;
                     await Navigation.PushAsync(new MainPage(), true);
