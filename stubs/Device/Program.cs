@@ -219,7 +219,7 @@ static class Telefono
             return hechas.vistas;
         }
         if (e is Page p && Shell.GetTitleView(p) is View titulo)
-            return new Element[] { titulo }.Concat(((IVisualTreeElement)p).GetVisualChildren().OfType<Element>());
+            return new Element[] { titulo }.Concat(((IVisualTreeElement)p).GetVisualChildren().OfType<Element>().Where(h => h != titulo));
         return ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>();
     }
 
