@@ -223,21 +223,19 @@ static class Telefono
         return ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>();
     }
 
-    static T Buscar<T>(Element raiz, Func<T, bool> condicion) where T : Element
+    static T Buscar<T>(Element raiz, Func<T, bool> condicion) where T : Element =>
+        BuscarEn(raiz, condicion) ?? throw new Exception("No está en pantalla");
+
+    static T BuscarEn<T>(Element raiz, Func<T, bool> condicion) where T : Element
     {
         foreach (Element hijo in Hijos(raiz))
         {
             if (hijo is VisualElement ve && !ve.IsVisible) continue;
             if (hijo is T t && condicion(t)) return t;
-            T encontrado = BuscarOpcional(hijo, condicion);
+            T encontrado = BuscarEn(hijo, condicion);
             if (encontrado != null) return encontrado;
         }
-        throw new Exception("No está en pantalla");
-    }
-
-    static T BuscarOpcional<T>(Element raiz, Func<T, bool> condicion) where T : Element
-    {
-        try { return Buscar(raiz, condicion); } catch (Exception) { return null; }
+        return null;
     }
 
     static void Describir(Element e, StringBuilder sb)
