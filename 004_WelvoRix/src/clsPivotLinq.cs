@@ -657,7 +657,7 @@ namespace WelvoRix
         {
 
             Stopwatch timer = new Stopwatch();
-            var ListColumna = source.AsEnumerable().Select(o => o.Field<DateTime>(Columna)).Distinct();
+            var ListColumna = source.AsEnumerable().Select(o => o.Field<DateTime>(Columna).Date).Distinct();
             var ListFila = source.AsEnumerable().Select(o => o.Field<string>(Fila)).Distinct();
             double DatoCelda = 0;
 
@@ -759,7 +759,7 @@ namespace WelvoRix
         {
 
             Stopwatch timer = new Stopwatch();
-            var ListColumna = source.AsEnumerable().Select(o => o.Field<DateTime>(Columna)).Distinct();
+            var ListColumna = source.AsEnumerable().Select(o => o.Field<DateTime>(Columna).Date).Distinct();
             var ListFila = source.AsEnumerable().Select(o => o.Field<int>(Fila)).Distinct();
             double DatoCelda = 0;
 

@@ -136,6 +136,24 @@ public class WelvoRixTests
         fecha.Columns.Add("Monto", typeof(double));
         fecha.Rows.Add(DateTime.Today, true, 1.0);
         Assert.Empty(fecha.ConstruirTablaDinamica("Dia", "Zona", "Monto").Columns);
+
+        // Two times on one day add into one day column, with a string and with an int row key.
+        foreach (object[] zonas in new[] { new object[] { "NORTE", "SUR" }, new object[] { 1, 2 } })
+        {
+            DataTable dias = new DataTable();
+            dias.Columns.Add("Fecha", typeof(DateTime));
+            dias.Columns.Add("Zona", zonas[0].GetType());
+            dias.Columns.Add("Monto", typeof(double));
+            dias.Rows.Add(new DateTime(2024, 3, 1, 8, 0, 0), zonas[0], 1.5);
+            dias.Rows.Add(new DateTime(2024, 3, 1, 17, 30, 0), zonas[0], 2.0);
+            dias.Rows.Add(new DateTime(2024, 3, 2, 9, 0, 0), zonas[1], 4.0);
+            dt = dias.ConstruirTablaDinamica("Fecha", "Zona", "Monto");
+            Assert.Equal(4, dt.Columns.Count);
+            Assert.Equal(3.5, dt.Rows[0]["C_01_03_24"]);
+            Assert.Equal(4.0, dt.Rows[1]["C_02_03_24"]);
+            Assert.Equal(3.5, dt.Rows[2]["C_01_03_24"]);
+            Assert.Equal(7.5, dt.Rows[2]["TOTAL"]);
+        }
     }
 
     [Fact]
