@@ -255,7 +255,7 @@ static class Telefono
                 case Entry en: sb.AppendLine($"Entry {Nombre(en)}: {en.Text}"); break;
                 case Button b: sb.AppendLine($"Button {b.Text}{estado}"); break;
                 case ImageButton ib: sb.AppendLine($"ImageButton {Nombre(ib)}{estado}"); break;
-                case Picker pk: sb.AppendLine($"Picker {Nombre(pk)}: {string.Join(", ", pk.Items)} (elegido: {pk.SelectedItem switch { null => "", _ => pk.Items[pk.SelectedIndex] }})"); break;
+                case Picker pk: sb.AppendLine($"Picker {Nombre(pk)}: {string.Join(", ", pk.Items)} (elegido: {(pk.SelectedIndex < 0 ? "" : pk.Items[pk.SelectedIndex])})"); break;
                 case Switch sw: sb.AppendLine($"Switch {Nombre(sw)}: {(sw.IsToggled ? "si" : "no")}{estado}"); break;
             }
             Describir(hijo, sb);
