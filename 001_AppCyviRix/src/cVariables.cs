@@ -130,7 +130,7 @@ namespace App_CyviRix
 				// 1.0 in 0.1 steps.
 				for (double effect = 0.90; effect >= 0.5; effect -= 0.10)
 				{
-					await Task.Run(async () => { fme.Opacity = effect; });
+					await fme.Dispatcher.DispatchAsync(() => fme.Opacity = effect);
 
 					if (effect > 0.5)
 						System.Threading.Thread.Sleep(taskDelay);
@@ -140,7 +140,7 @@ namespace App_CyviRix
             {
                 for (double effect = 0.60; effect <= 1.0; effect += 0.10)
                 {
-                    await Task.Run(async () => { fme.Opacity = effect; });
+                    await fme.Dispatcher.DispatchAsync(() => fme.Opacity = effect);
 
                     if (effect < 1.0)
                         System.Threading.Thread.Sleep(taskDelay);

@@ -127,7 +127,7 @@ public class AppTests
         var telefono = new Telefono().ConCarpeta();
         File.WriteAllLines(telefono.Csv, ["IDMedio;IDCenso;Medio;Descripcion;TipoPublicidad;BkColor;Fotos",
             $"{medio};{censo2};{mall};Pantalla LED;PANTALLA;Transparent;0", $"{medio};{censo1};{mall};Valla entrada;VALLA;Transparent;0",
-            $"{medio + 1};5;OTRO MALL;Banner;BANNER;Transparent;0"]);
+            $"{medio + 1};5;OTRO MALL;\"Banner; \"\"doble\"\"\";BANNER;Transparent;0"]);
         File.WriteAllText(Path.Combine(telefono.Datos, "foto.jpg"), "jpeg");
         return telefono;
     }
@@ -139,14 +139,18 @@ public class AppTests
         var telefono = ConCsv("MALL UNO", 7, 10, 11);
         string foto = Path.Combine(telefono.Datos, "foto.jpg");
         string salida = telefono.Correr([.. Ingresar(usuario, clave), "tap Monitorear", "pick cmbMedio MALL UNO", "tap Censo 11", "answer " + foto,
-            "tap Censo 11", "tap No", "tap Censo 10", "cancel"]);
+            "tap Censo 11", "tap No", "tap Censo 10", "cancel",
+            "pick cmbMedio OTRO MALL", "tap Censo 5", "answer " + foto]);
         EnOrden(salida, "Picker cmbMedio: MALL UNO, OTRO MALL", "Ciclo ", " / Items 2", "Censo 10 |", "Censo 11 |", "CAMARA", "[Fotos: 1 | Censo 11", "¿Agregar foto a censo 11?");
         Assert.Contains("[Fotos: 0 | Censo 10", Tras(salida, "cancel"));
-        string archivo = Assert.Single(Directory.GetFiles(telefono.Imagenes));
+        string archivo = Assert.Single(Directory.GetFiles(telefono.Imagenes, "*_11_*"));
         Assert.Matches($@"I_\d+_7_11_\d{{14}}_0\.jpg$", archivo);
         Assert.Equal("jpeg", File.ReadAllText(archivo));
         Assert.Contains("7;11;MALL UNO;Pantalla LED;PANTALLA;#684F00;1", File.ReadAllLines(telefono.Csv));
         Assert.Contains("7;10;MALL UNO;Valla entrada;VALLA;Transparent;0", File.ReadAllLines(telefono.Csv));
+        // Una descripción con ';' y comillas va entre comillas en el csv, como la escribe la carga del censo.
+        Assert.Contains("[Fotos: 1 | Censo 5 | Banner; \"doble\" | BANNER]", Tras(salida, "answer " + foto));
+        Assert.Contains("8;5;OTRO MALL;\"Banner; \"\"doble\"\"\";BANNER;#684F00;1", File.ReadAllLines(telefono.Csv));
     }
 
     [Fact]
@@ -164,12 +168,12 @@ public class AppTests
         var telefono = ConCsv("MALL UNO", 7, 10, 11);
         string foto = Path.Combine(telefono.Datos, "foto.jpg");
         string salida = telefono.Correr([.. Ingresar(usuario, clave), "tap Monitorear", "tap btnAgregarCenso", "tap Salir",
-            "pick cmbMedio MALL UNO", "tap btnAgregarCenso", "tap Si", "answer  caseta ", "answer valla nueva", "answer " + foto]);
+            "pick cmbMedio MALL UNO", "tap btnAgregarCenso", "tap Si", "answer  caseta ", "answer valla; nueva", "answer " + foto]);
         EnOrden(salida, "Para agregar censo nuevo debe seleccional mall", "¿Agregar censo nuevo?", "Asignar TipoPublicidad", "Asignar Descripción", "CAMARA");
         string ultima = File.ReadAllLines(telefono.Csv).Last();
-        Assert.Matches(@"^7;-\d+;MALL UNO;VALLA NUEVA;CASETA;#684F00;1$", ultima);
+        Assert.Matches(@"^7;-\d+;MALL UNO;""VALLA; NUEVA"";CASETA;#684F00;1$", ultima);
         string id = ultima.Split(';')[1];
-        Assert.Contains($"[Fotos: 1 | Censo {id} | VALLA NUEVA | CASETA]", Tras(salida, "answer " + foto));
+        Assert.Contains($"[Fotos: 1 | Censo {id} | VALLA; NUEVA | CASETA]", Tras(salida, "answer " + foto));
         Assert.Contains(" / Items 3", Tras(salida, "answer " + foto));
         Assert.Matches($@"I_\d+_7_{id}_\d{{14}}_0\.jpg$", Assert.Single(Directory.GetFiles(telefono.Imagenes)));
     }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using CsvHelper;
+using CsvHelper.Configuration;
 
 namespace App_CyviRix.Models;
 
@@ -27,7 +30,7 @@ public class Censo
     }
     public static Censo RutaCenso(string row)
     {
-        string[] details = row.Split(';');
+        string[] details = CamposCsv(row);
         return new Censo
         {
             idmedio = Convert.ToInt32(details[0]),
@@ -38,5 +41,32 @@ public class Censo
             bkcolor = details[5].ToString() == "Transparent" ? Microsoft.Maui.Graphics.Colors.Transparent : Microsoft.Maui.Graphics.Color.FromArgb(details[5]),
             fotos = Convert.ToInt32(details[6])
         };
+    }
+
+    // Una fila del csv con las reglas con que CsvHelper la escribe en CargaCensoPage: un campo con
+    // ';', comillas o espacios al inicio o al final va entre comillas.
+    static readonly CsvConfiguration configCsv = new CsvConfiguration(CultureInfo.InvariantCulture) { Delimiter = ";" };
+
+    public static string[] CamposCsv(string row)
+    {
+        using (var parser = new CsvParser(new StringReader(row), configCsv))
+        {
+            return parser.Read() ? parser.Record : new string[0];
+        }
+    }
+
+    public static string FilaCsv(params object[] campos)
+    {
+        using (var writer = new StringWriter())
+        {
+            using (var csv = new CsvWriter(writer, configCsv))
+            {
+                foreach (object campo in campos)
+                {
+                    csv.WriteField(campo.ToString());
+                }
+            }
+            return writer.ToString();
+        }
     }
 }

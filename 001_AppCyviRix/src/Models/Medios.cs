@@ -19,7 +19,7 @@ public class Medios
     }
     public static Medios GpoMedios(string row)
     {
-        string[] details = row.Split(';');
+        string[] details = Censo.CamposCsv(row);
         return new Medios
         {
             idmedio = Convert.ToInt32(details[0]),

@@ -159,7 +159,7 @@ public partial class MonitoreoPage : ContentPage
                     // The column order must match the layout that actualiza_ArchivoCsv reads:
                     // index 1 is the id, 5 the border colour and 6 the photo count. The count
                     // starts at 1 because this photo is the first.
-                    string dataCsv = $"{nMedioSel};{censoHora};{mediosObj.medio};{desc};{tipo};{clrBorder.ToArgbHex(false)};1";
+                    string dataCsv = Censo.FilaCsv(nMedioSel, censoHora, mediosObj.medio, desc, tipo, clrBorder.ToArgbHex(false), 1);
 
                     File.AppendAllLines(cVariables.fileCsv, new List<string>() { dataCsv });
                     // This reloads from the file so the new row appears in the list with its id.
@@ -215,14 +215,14 @@ public partial class MonitoreoPage : ContentPage
         {
             string csvLinea = readcsv[x];
 
-            string[] dataCsv = csvLinea.Split(";");
+            string[] dataCsv = Censo.CamposCsv(csvLinea);
             // Only the first row matching the selected id is rewritten. Row 0 is skipped as the
             // header. A row with fewer than seven fields, or a non-numeric id, throws here.
             if (int.Parse(dataCsv[1]) == nCenSel)
             {
                 dataCsv[5] = frameSelected.BorderColor.ToArgbHex(false);
                 dataCsv[6] = fotos.ToString();
-                csvLinea = string.Join(';', dataCsv);
+                csvLinea = Censo.FilaCsv(dataCsv);
                 readcsv[x] = csvLinea;
 
                 break;

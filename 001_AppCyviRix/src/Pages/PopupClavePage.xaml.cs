@@ -9,7 +9,7 @@ public partial class PopupClavePage : Popup
         InitializeComponent();
 
         // Stretches the bottom-anchored prompt across the full width of the main display.
-        divMain.WidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width;
+        divMain.WidthRequest = DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density;
     }
 
     async void btnSalir_Clicked(object sender, EventArgs e)

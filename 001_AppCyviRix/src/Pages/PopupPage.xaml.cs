@@ -11,8 +11,8 @@ public partial class PopupPage : CommunityToolkit.Maui.Views.Popup
         InitializeComponent();
 
         // DeviceDisplay reports Width in physical pixels, while WidthRequest takes
-        // device-independent units.
-        divMain.WidthRequest  = Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Width;
+        // device-independent units, so the width is divided by the density.
+        divMain.WidthRequest  = Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Width / Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Density;
 
         // Simple mode leaves only the exit button; otherwise yes and no replace it.
         if (cVariables.alertIsSimple)
