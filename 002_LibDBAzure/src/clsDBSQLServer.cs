@@ -32,8 +32,9 @@ namespace LibDBAzure{
                 }
                 
             }catch(Exception ex){
-                //Si ocrrre un error, lo termina y devuelve la respuesta que viene...
+                //Si ocurre un error, lo termina y devuelve la respuesta con el error en error1
                 Console.WriteLine(ex.Message);
+                resp.error1 = ex.Message;
             }
             
             

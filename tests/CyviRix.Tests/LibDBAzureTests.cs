@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Text;
 using LibDBAzure;
 using Newtonsoft.Json;
@@ -31,6 +32,19 @@ public class LibDBAzureTests
         Assert.Null(resp.error1);
         Assert.Equal(1, resp.count);
         Assert.Equal("MALL 2", Entorno.Ejecutar("Select Medio From in_Medios Where IDMedio = @id", ("@id", id)));
+
+        // Una llamada al gateway que falla vuelve con el error en error1.
+        FieldInfo urlGetData = typeof(clsDBSQLServer).GetField("urlGetData", BindingFlags.NonPublic | BindingFlags.Static);
+        object url = urlGetData.GetValue(null);
+        urlGetData.SetValue(null, Entorno.Gateway + "/api/noexiste");
+        try
+        {
+            Assert.Contains("404", clsDBSQLServer.GetData("3", "db_exteriores", "Select 1").error1);
+        }
+        finally
+        {
+            urlGetData.SetValue(null, url);
+        }
     }
 
     [Fact]
