@@ -47,7 +47,7 @@ namespace WelvoRix
 
         public void Register<T>(object recipient, Action<T> action, object msgID)
         {
-            var thekey = new MessengerKey(recipient, msgID);
+            var thekey = new MessengerKey(recipient, msgID, typeof(T));
             Dictionary.TryAdd(thekey, action);
         }
 
@@ -59,8 +59,11 @@ namespace WelvoRix
         public void Unregister(object recipient, object msgID)
         {
             object dummy;
-            var key = new MessengerKey(recipient, msgID);
-            Dictionary.TryRemove(key, out dummy);
+            // Quita la suscripción de cada tipo de mensaje del receptor con ese contexto.
+            foreach (var key in Dictionary.Keys.Where(k => Equals(k.Recipient, recipient) && Equals(k.Context, msgID)))
+            {
+                Dictionary.TryRemove(key, out dummy);
+            }
         }
 
         private void Send<T>(T message)
@@ -85,18 +88,20 @@ namespace WelvoRix
 
         protected class MessengerKey
         {
-            public MessengerKey(object recipient, object context)
+            public MessengerKey(object recipient, object context, Type tipo)
             {
                 Recipient = recipient;
                 Context = context;
+                Tipo = tipo;
             }
 
             public object Recipient { get; private set; }
             public object Context { get; private set; }
+            public Type Tipo { get; private set; }
 
             protected bool Equals(MessengerKey other)
             {
-                return Equals(Recipient, other.Recipient) && Equals(Context, other.Context);
+                return Equals(Recipient, other.Recipient) && Equals(Context, other.Context) && Equals(Tipo, other.Tipo);
             }
 
             public override bool Equals(object obj)

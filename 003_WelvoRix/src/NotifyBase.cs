@@ -30,9 +30,9 @@ namespace WelvoRix
 
         protected void SetValueUpper(ref string variableInterna, string value, [CallerMemberName] string propertyName = null)
         {
-            if (EqualityComparer<string>.Default.Equals(variableInterna, value)) return;
-
             value = string.IsNullOrEmpty(value) ? value : value.ToUpper().Trim();
+
+            if (EqualityComparer<string>.Default.Equals(variableInterna, value)) return;
 
             variableInterna = value;
             IsChanged = true;

@@ -46,7 +46,7 @@ namespace WelvoRix
             }
             catch (Exception ex)
             {
-                
+                throw;
             }
         }
 
@@ -135,17 +135,25 @@ namespace WelvoRix
             FileStream _fswRleeElOriginalEncriptado = new FileStream(_inputFileEncriptado, FileMode.OpenOrCreate);
             int _bitsArchivoEncriptado;
             
-            while ((_bitsArchivoEncriptado = _fswRleeElOriginalEncriptado.ReadByte()) != -1)
+            try
             {
-                _cs.WriteByte((byte)_bitsArchivoEncriptado);
-            }
+                while ((_bitsArchivoEncriptado = _fswRleeElOriginalEncriptado.ReadByte()) != -1)
+                {
+                    _cs.WriteByte((byte)_bitsArchivoEncriptado);
+                }
 
-            _cs.Close();
-            _fswRleeElOriginalEncriptado.Close();
-            _fsw.Close();
-            _cs = null;
-            _fswRleeElOriginalEncriptado = null;
-            _fsw = null;
+                _cs.Close();
+                _fswRleeElOriginalEncriptado.Close();
+                _fsw.Close();
+                _cs = null;
+                _fswRleeElOriginalEncriptado = null;
+                _fsw = null;
+            }
+            finally
+            {
+                _fswRleeElOriginalEncriptado?.Close();
+                _fsw?.Close();
+            }
 
             if (_saveToSameLocationAsPath)
             {
@@ -472,7 +480,15 @@ namespace WelvoRix
 
         public static bool ValToken(string Token)
         {
-            Token = DeEncriptarDefault(Token);
+            try
+            {
+                Token = DeEncriptarDefault(Token);
+            }
+            catch (CryptographicException)
+            {
+                // Un token cifrado con otra clave no es válido.
+                return false;
+            }
             var _TokenActual = "";
             var _date = DateTime.Now;
             _date = _date.ToUniversalTime();
@@ -517,7 +533,15 @@ namespace WelvoRix
 
         public static bool ValToken2(string Token)
         {
-            Token = DeEncriptarDefault(Token);
+            try
+            {
+                Token = DeEncriptarDefault(Token);
+            }
+            catch (CryptographicException)
+            {
+                // Un token cifrado con otra clave no es válido.
+                return false;
+            }
             var _TokenActual = "";
             var _date = DateTime.Now;
             _date = _date.ToUniversalTime();
@@ -602,7 +626,7 @@ namespace WelvoRix
                         }
                         catch (Exception ex)
                         {
-                            return ex.ToString();
+                            throw;
                         }
                 }
             }
@@ -631,7 +655,7 @@ namespace WelvoRix
                         }
                         catch (Exception ex)
                         {
-                            return ex.ToString();
+                            throw;
                         }
                 }
             }

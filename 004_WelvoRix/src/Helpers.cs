@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -83,14 +84,13 @@ namespace WelvoRix
             List<string> headers = new List<string>();
 
             // Columns are taken only from the first element's keys, and an empty array throws
-            // here. Campos is matched by case-insensitive substring, so "Nombre,Edad" also keeps a
-            // key "nom".
+            // here. Campos is a comma-separated list of whole key names, matched ignoring case.
             foreach (var item in JsonConvert.DeserializeObject<Dictionary<string, object>>(array[0].ToString()))
             {
                 if (String.IsNullOrEmpty(Campos))
                 {
                     headers.Add(item.Key);
-                }else if (Campos.ToLower().Contains(item.Key.ToLower()))
+                }else if (Campos.ToLower().Split(',').Select(c => c.Trim()).Contains(item.Key.ToLower()))
                 {
                     headers.Add(item.Key);
                 }
@@ -128,14 +128,14 @@ namespace WelvoRix
 
             List<string> headers = new List<string>();
 
-            // Headers come from the first element only, using the same substring filter as
+            // Headers come from the first element only, using the same field-list filter as
             // JsonToCSV.
             foreach (var item in JsonConvert.DeserializeObject<Dictionary<string, object>>(first))
             {
                 if (String.IsNullOrEmpty(Campos))
                 {
                     headers.Add(item.Key);
-                }else if (Campos.ToLower().Contains(item.Key.ToLower()))
+                }else if (Campos.ToLower().Split(',').Select(c => c.Trim()).Contains(item.Key.ToLower()))
                 {
                     headers.Add(item.Key);
                 }
@@ -326,7 +326,7 @@ namespace WelvoRix
                 // A two-byte sequence is a lead byte C2..DF followed by one continuation byte in
                 // 80..BF.
                 if (bom[i] >= 0xC2 && bom[i] <= 0xDF && bom[i + 1] >= 0x80 && bom[i + 1] < 0xC0) { i += 2; utf8 = true; continue; }
-                if (bom[i] >= 0xE0 && bom[i] <= 0xF0 && bom[i + 1] >= 0x80 && bom[i + 1] < 0xC0 && bom[i + 2] >= 0x80 && bom[i + 2] < 0xC0) { i += 3; utf8 = true; continue; }
+                if (bom[i] >= 0xE0 && bom[i] <= 0xEF && bom[i + 1] >= 0x80 && bom[i + 1] < 0xC0 && bom[i + 2] >= 0x80 && bom[i + 2] < 0xC0) { i += 3; utf8 = true; continue; }
                 if (bom[i] >= 0xF0 && bom[i] <= 0xF4 && bom[i + 1] >= 0x80 && bom[i + 1] < 0xC0 && bom[i + 2] >= 0x80 && bom[i + 2] < 0xC0 && bom[i + 3] >= 0x80 && bom[i + 3] < 0xC0) { i += 4; utf8 = true; continue; }
                 // The first byte that fits no pattern clears the flag, so one invalid sequence
                 // anywhere in the taster rules out UTF-8.
@@ -398,10 +398,10 @@ namespace WelvoRix
                 }
             }
 
-            // If all else fails, fall back to UTF7.
+            // If all else fails, fall back to the computer's default codepage.
 
-            text = Encoding.UTF7.GetString(bom);
-            return Encoding.UTF7;
+            text = Encoding.Default.GetString(bom);
+            return Encoding.Default;
         }
         
         public static int GetComputerCodigoPais()
@@ -780,8 +780,8 @@ namespace WelvoRix
 
             for (int i = 1; i <= size; i++)
             {
-                // The upper bound of Next is exclusive, so indices 0 to 28 are drawn.
-                int indice1 = rnd.Next(0, 29);
+                // The upper bound of Next is exclusive, so indices 0 to 29 are drawn.
+                int indice1 = rnd.Next(0, 30);
                 PNR += letrasPNR[indice1];
 
             }
@@ -818,7 +818,7 @@ namespace WelvoRix
             // Valid input must have a length that is a multiple of 4 and use only the Base64
             // alphabet, with padding only at the end. Example: "QQ==" passes, "QQ=" fails.
             // Surrounding whitespace is trimmed first.
-            return (s.Length % 4 == 0) && Regex.IsMatch(s, @"^[a-zA-Z0-9\+/]*={0,3}$", RegexOptions.None);
+            return (s.Length % 4 == 0) && Regex.IsMatch(s, @"^[a-zA-Z0-9\+/]*={0,2}$", RegexOptions.None);
 
         }
        

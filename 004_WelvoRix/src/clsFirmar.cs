@@ -59,7 +59,7 @@ namespace WelvoRix
                     }
                     catch (Exception ex)
                     {
-                        return ex.ToString();
+                        throw;
                     }
                 }
             }
@@ -71,16 +71,16 @@ namespace WelvoRix
             #region Si estamos en el minuto 59 y el segundo es 56 o mayor, nos dormimos esperando que la hora cambie
             //El salt depende de la hora en curso; en los ultimos segundos de la hora dormimos el thread 6 segundos
             //para que el salt se calcule con la hora siguiente.
-            if (DateTime.Now.Minute == 59)
+            if (DateTime.UtcNow.Minute == 59)
             {
-                if (DateTime.Now.Second >= 56)
+                if (DateTime.UtcNow.Second >= 56)
                 {
                     System.Threading.Thread.Sleep(6000);
                 }
             }
             #endregion
 
-            string vsalt = Convert.ToUInt64(DateTime.Now.ToUniversalTime().Subtract(new DateTime(850, 1, 1)).TotalHours).ToString();
+            string vsalt = Convert.ToUInt64(Math.Floor(DateTime.Now.ToUniversalTime().Subtract(new DateTime(850, 1, 1)).TotalHours)).ToString();
 
             using (MemoryStream msDecrypt = new MemoryStream(Convert.FromBase64String(data)))
             {
@@ -103,7 +103,7 @@ namespace WelvoRix
                     }
                     catch (Exception ex)
                     {
-                        return ex.ToString();
+                        throw;
                     }
                 }
             }
@@ -115,9 +115,9 @@ namespace WelvoRix
             #region Si estamos en el minuto 59 y el segundo es 55 o mayor, nos dormimos esperando que la hora cambie
             //El salt depende de la hora en curso; en los ultimos segundos de la hora dormimos el thread 6 segundos
             //para que el salt se calcule con la hora siguiente.
-            if (DateTime.Now.Minute == 59)
+            if (DateTime.UtcNow.Minute == 59)
             {
-                if (DateTime.Now.Second >= 55)
+                if (DateTime.UtcNow.Second >= 55)
                 {
                     System.Threading.Thread.Sleep(6000);
                 }
@@ -125,7 +125,7 @@ namespace WelvoRix
             #endregion
 
             #region Calcula el salt basado en las horas desde la fecha 850
-            string vsalt = Convert.ToUInt64(DateTime.Now.ToUniversalTime().Subtract(new DateTime(850, 1, 1)).TotalHours).ToString();
+            string vsalt = Convert.ToUInt64(Math.Floor(DateTime.Now.ToUniversalTime().Subtract(new DateTime(850, 1, 1)).TotalHours)).ToString();
             #endregion
 
             using (MemoryStream msEncrypt = new MemoryStream())

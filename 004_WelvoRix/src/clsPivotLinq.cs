@@ -198,7 +198,7 @@ namespace WelvoRix
                 Console.WriteLine(TVAL.ToString());
                 // Int64 row keys are narrowed to Int32 so the int workers can read them with
                 // Field<int>. Null keys stay DBNull, and a key outside the Int32 range throws
-                // OverflowException, which ends in the empty result below.
+                // OverflowException, which reaches the caller.
                 if (TROW == typeof(Int64))
                 {
                     DataColumn dcmt = new DataColumn("tmp", typeof(System.Int32));
@@ -248,17 +248,16 @@ namespace WelvoRix
                 //actualizamos el tipo
                 TVAL = source.Columns[Valor].DataType;
 
-                // The prefijo given here is not passed on, so every worker builds column names
-                // with its default "C_".
+                // The prefijo given here is passed on, so every worker builds column names with it.
                 if (TCOL == typeof(int))
                 {
                     if (TROW == typeof(string))
                     {
-                        return ConstruirTablaDinamicaIntString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaIntString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
                     if (TROW == typeof(int))
                     {
-                        return ConstruirTablaDinamicaIntInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaIntInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
 
                 }
@@ -285,17 +284,17 @@ namespace WelvoRix
 
                     if (TROW == typeof(string))
                     {
-                        return ConstruirTablaDinamicaIntString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaIntString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
                     if (TROW == typeof(int))
                     {
-                        return ConstruirTablaDinamicaIntInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaIntInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
                     if (TROW == typeof(Int64))
                     {
 
-                        // This conversion has no null check. A DBNull row key throws here and ends
-                        // in the empty result.
+                        // This conversion has no null check. A DBNull row key throws here, and the
+                        // error reaches the caller.
                         DataColumn dcmt2 = new DataColumn("tmp2", typeof(System.Int32));
                         source.Columns.Add(dcmt2);
                         foreach (DataRow row in source.Rows)
@@ -304,7 +303,7 @@ namespace WelvoRix
                         }
                         source.Columns.Remove(Fila);
                         source.Columns["tmp2"].ColumnName = Fila;
-                        return ConstruirTablaDinamicaIntInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaIntInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
 
 
@@ -315,11 +314,11 @@ namespace WelvoRix
                 {
                     if (TROW == typeof(string))
                     {
-                        return ConstruirTablaDinamicaStringString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaStringString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
                     if (TROW == typeof(int))
                     {
-                        return ConstruirTablaDinamicaStringInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaStringInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
 
                 }
@@ -327,11 +326,11 @@ namespace WelvoRix
                 {
                     if (TROW == typeof(string))
                     {
-                        return ConstruirTablaDinamicaDateString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaDateString(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
                     if (TROW == typeof(int))
                     {
-                        return ConstruirTablaDinamicaDateInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila);
+                        return ConstruirTablaDinamicaDateInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
                 }
                 DataTable dt = new DataTable();
@@ -340,8 +339,7 @@ namespace WelvoRix
             }
             catch (Exception)
             {
-                DataTable dt = new DataTable();
-                return dt;
+                throw;
 
             }
         }

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Security.Cryptography;
 using System.Text;
 using WelvoRix;
 using Xunit;
@@ -7,6 +8,9 @@ namespace CyviRix.Tests;
 
 public class WelvoRixTests
 {
+    // El texto cifrado sin su último byte: el descifrado siempre falla.
+    static string Cortado(string cifrado) => Convert.ToBase64String(Convert.FromBase64String(cifrado)[..^1]);
+
     static string Temporal()
     {
         string dir = Path.Combine(Path.GetTempPath(), "welvorix_" + Guid.NewGuid().ToString("N"));
@@ -24,6 +28,8 @@ public class WelvoRixTests
         Assert.False(clsEncriptarAes.ValToken(clsEncriptarAes.EncriptarDefault(viejo.Hour.ToString() + viejo.Minute.ToString())));
         Assert.True(clsEncriptarAes.ValToken2(clsEncriptarAes.CrearToken2()));
         Assert.False(clsEncriptarAes.ValToken2(clsEncriptarAes.EncriptarDefault("000")));
+        var ahora = DateTime.UtcNow;
+        Assert.False(clsEncriptarAes.ValToken(clsEncriptarAes.Encrypt(ahora.Hour.ToString() + ahora.Minute.ToString(), "otra clave")));
     }
 
     [Fact]
@@ -40,6 +46,11 @@ public class WelvoRixTests
         clsEncriptarAes.Encrypt(original, cifrado, "clave", true);
         Assert.False(File.Exists(cifrado));
         Assert.NotEqual("censo de vallas ñ", File.ReadAllText(original));
+
+        // Si el cifrado falla, el error llega al que llama y el original no se borra.
+        File.WriteAllText(original, "censo de vallas ñ");
+        Assert.Throws<DirectoryNotFoundException>(() => clsEncriptarAes.Encrypt(original, Path.Combine(dir, "no", "a.enc"), "clave", true));
+        Assert.Equal("censo de vallas ñ", File.ReadAllText(original));
     }
 
     [Fact]
@@ -57,7 +68,9 @@ public class WelvoRixTests
     {
         Assert.Equal("hola", clsEncriptarAes.DeEncriptarDefault(clsEncriptarAes.EncriptarDefault("hola")));
         Assert.Equal("hola", clsEncriptarAes.DecryptV2(clsEncriptarAes.EncryptV2("hola", "k", "salt1234"), "k", "salt1234"));
-        Assert.NotEqual("hola", clsEncriptarAes.DecryptV2(clsEncriptarAes.EncryptV2("hola", "k", "salt1234"), "k", "otrosalt"));
+        // Un descifrado que falla lanza el error en vez de devolverlo como texto.
+        Assert.ThrowsAny<CryptographicException>(() => clsEncriptarAes.DecryptV2(Cortado(clsEncriptarAes.EncryptV2("hola", "k", "salt1234")), "k", "salt1234"));
+        Assert.ThrowsAny<CryptographicException>(() => clsFirmar.Decrypt(Cortado(clsFirmar.Encrypt("hola", "k", "salt1234")), "k", "salt1234"));
         Assert.Equal("hola", EncryptService.Decrypt(EncryptService.Encrypt("hola", "0123456789abcdef"), "0123456789abcdef"));
         Assert.Equal("hola", clsFirmar.Decrypt(clsFirmar.Encrypt("hola", "k", "salt1234"), "k", "salt1234"));
         Assert.Equal("hola", clsFirmar.DecryptV2(clsFirmar.EncryptV2("hola", "k"), "k"));
@@ -137,6 +150,14 @@ public class WelvoRixTests
         fecha.Rows.Add(DateTime.Today, true, 1.0);
         Assert.Empty(fecha.ConstruirTablaDinamica("Dia", "Zona", "Monto").Columns);
 
+        // Un error al construirla llega al que llama, no como una tabla vacía.
+        DataTable grande = new DataTable();
+        grande.Columns.Add("Zona", typeof(string));
+        grande.Columns.Add("Mes", typeof(long));
+        grande.Columns.Add("Monto", typeof(int));
+        grande.Rows.Add("NORTE", 5000000000L, 1);
+        Assert.Throws<OverflowException>(() => grande.ConstruirTablaDinamica("Zona", "Mes", "Monto"));
+
         // Two times on one day add into one day column, with a string and with an int row key.
         foreach (object[] zonas in new[] { new object[] { "NORTE", "SUR" }, new object[] { 1, 2 } })
         {
@@ -190,6 +211,12 @@ public class WelvoRixTests
         Assert.Equal("año señal camión", texto);
         File.WriteAllBytes(f, Encoding.BigEndianUnicode.GetBytes("valla publicitaria"));
         Assert.Equal(Encoding.BigEndianUnicode, Helpers.GetFileEncoding(f, out texto));
+        // Un carácter UTF-8 de cuatro bytes (F0 ...) sin BOM, y un texto ASCII con '+', que no se lee como UTF-7.
+        File.WriteAllBytes(f, Encoding.UTF8.GetBytes("valla \U0001F600 nueva"));
+        Assert.Equal(Encoding.UTF8, Helpers.GetFileEncoding(f, out texto));
+        File.WriteAllBytes(f, Encoding.ASCII.GetBytes("total+iva=10"));
+        Helpers.GetFileEncoding(f, out texto);
+        Assert.Equal("total+iva=10", texto);
     }
 
     [Fact]
@@ -232,13 +259,15 @@ public class WelvoRixTests
         var recibidos = new List<string>();
         object receptor = new object();
         MessengerService.Default.Register<string>(receptor, m => recibidos.Add(m), "canal1");
+        MessengerService.Default.Register<int>(receptor, n => recibidos.Add("n" + n), "canal1");
         MessengerService.Default.Send("uno", "canal1");
         MessengerService.Default.Send("dos", "canal2");
         MessengerService.Default.Send("tres", null);
         MessengerService.Default.Send(4, "canal1");
         MessengerService.Default.Unregister(receptor, "canal1");
         MessengerService.Default.Send("cinco", "canal1");
-        Assert.Equal(new[] { "uno" }, recibidos);
+        MessengerService.Default.Send(6, "canal1");
+        Assert.Equal(new[] { "uno", "n4" }, recibidos);
     }
 
     class Persona : NotifyBase
