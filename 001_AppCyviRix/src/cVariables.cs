@@ -90,15 +90,15 @@ namespace App_CyviRix
         public static bool valida_Conexion()
         {
             var access = Connectivity.Current.NetworkAccess;
-            bool aa = true;
+            bool hayConexion = true;
 
             // Only None counts as offline, so Local or ConstrainedInternet access returns true.
             if (access == NetworkAccess.None)
             {
                 // no hay conexion //
-                aa = false;
+                hayConexion = false;
             }
-            return aa;
+            return hayConexion;
         }
 
         // calcula ciclos //

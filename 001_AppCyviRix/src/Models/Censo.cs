@@ -38,7 +38,7 @@ public class Censo
             medio = details[2],
             descripcion = details[3],
             tipopublicidad = details[4],
-            bkcolor = details[5].ToString() == "Transparent" ? Microsoft.Maui.Graphics.Colors.Transparent : Microsoft.Maui.Graphics.Color.FromArgb(details[5]),
+            bkcolor = details[5] == "Transparent" ? Microsoft.Maui.Graphics.Colors.Transparent : Microsoft.Maui.Graphics.Color.FromArgb(details[5]),
             fotos = Convert.ToInt32(details[6])
         };
     }

@@ -61,8 +61,7 @@ public partial class CargaCensoPage : ContentPage
 
     private void Genera_CsvCenso()
     {
-	    DataTable dataTable = new DataTable();
-		dataTable = dal.Get_CensoCsv();
+	    DataTable dataTable = dal.Get_CensoCsv();
 
 		// Zero rows skips the write entirely, leaving any earlier file in place.
 		if (dataTable.Rows.Count > 0)

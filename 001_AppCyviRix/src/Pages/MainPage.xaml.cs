@@ -62,7 +62,7 @@ public partial class MainPage : ContentPage
     {
         // Monitoring is allowed only when the CSV for the current cycle exists; this is rechecked
         // on every appearance so data loaded in settings takes effect.
-        monitorear = File.Exists(cVariables.fileCsv) ? true : false;
+        monitorear = File.Exists(cVariables.fileCsv);
 
         if (monitorear)
         {
@@ -76,11 +76,11 @@ public partial class MainPage : ContentPage
 
     async Task valida_Paths()
     {
-        bool x = cVariables.valida_ArchIni();
+        bool existeIni = cVariables.valida_ArchIni();
         bool continuar = true;
         string auxPath = string.Empty;
 
-        if (x && Directory.Exists(cVariables.pathImgs))
+        if (existeIni && Directory.Exists(cVariables.pathImgs))
         {
             accesar = true;
         }
@@ -120,8 +120,7 @@ public partial class MainPage : ContentPage
                     {
                         cVariables.param_AlertPopup(false, "Carpeta debe ser Lorvolix en SDCARD " + Environment.NewLine + " ¿Desea Seleccionarla?");
 
-                        object continuar_temp = await this.ShowPopupAsync(new PopupPage());
-                        continuar = (bool)continuar_temp;
+                        continuar = (bool)await this.ShowPopupAsync(new PopupPage());
 
                         if (!continuar)
                         {

@@ -72,7 +72,7 @@ public partial class MonitoreoPage : ContentPage
             bool bShowMsg = true;
             // A confirmation is asked only when the entry already has photos. The first photo is
             // taken straight away.
-            if (Convert.ToInt32(listObj.fotos) > 0)
+            if (listObj.fotos > 0)
             {
                 cVariables.param_AlertPopup(false, $"¿Agregar foto a censo {nCenSel}?");
                 bShowMsg = (bool)await this.ShowPopupAsync(new PopupPage());
@@ -95,7 +95,7 @@ public partial class MonitoreoPage : ContentPage
 	{
 		lstMedios = Medios.GetCsv_Medios(cVariables.fileCsv);
 		cmbMedio.ItemsSource = lstMedios;
-		cmbMedio.ItemDisplayBinding = new Binding($"medio");
+		cmbMedio.ItemDisplayBinding = new Binding("medio");
 	}
 	async void carga_CensoMall()
 	{
