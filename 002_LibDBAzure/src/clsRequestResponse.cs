@@ -23,9 +23,7 @@ namespace LibDBAzure
 
         public bool ValidarRequest()
         {
-            bool sret = WelvoRix.clsEncriptarAes.ValToken(this.token);
-            
-            return sret;
+            return WelvoRix.clsEncriptarAes.ValToken(this.token);
 
         }
 
