@@ -288,26 +288,22 @@ namespace WelvoRix
 
         public static byte[] DecryptBytesDefault( byte[] data)
         {
-            var _result = DecryptBytes(data,claveUsual);
-            return _result;
+            return DecryptBytes(data,claveUsual);
         }
 
         public static byte[] EncryptBytesDefault(byte[] data)
         {
-            var _result = EncryptBytes(data, claveUsual);
-            return _result;
+            return EncryptBytes(data, claveUsual);
         }
         
         public static string EncriptarDefault(string data)
         {
-            var _result = Encrypt(data, claveUsual);
-            return _result;
+            return Encrypt(data, claveUsual);
         }
 
         public static string DeEncriptarDefault(string data)
         {
-            var _result = Decrypt(data, claveUsual);
-            return _result;
+            return Decrypt(data, claveUsual);
         }
 
 
@@ -330,11 +326,10 @@ namespace WelvoRix
         {
 
             List<int> Listararray = new List<int>();
-            var cadena = llave;
 
-            for (int i = 0; i < cadena.Length; i++)
+            for (int i = 0; i < llave.Length; i++)
             {
-                var letra = cadena[i];
+                var letra = llave[i];
                 var intValue = (int)letra;
 
                 Listararray.Add(intValue);
@@ -365,11 +360,10 @@ namespace WelvoRix
         {
 
             List<int> Listararray = new List<int>();
-            var cadena = llave;
 
-            for (int i = 0; i < cadena.Length; i++)
+            for (int i = 0; i < llave.Length; i++)
             {
-                var letra = cadena[i];
+                var letra = llave[i];
                 var intValue = (int)letra;
 
                 Listararray.Add(intValue);
@@ -403,14 +397,14 @@ namespace WelvoRix
             {
 
 
-                string RutaaAEscribir = Path.Combine(Directorio, Archivo);
+                string RutaAEscribir = Path.Combine(Directorio, Archivo);
 
                 if (Encriptar)
                 {
                     Datos = EncryptBytes(Datos, Pass);
                 }
 
-                using (FileStream stream = new FileStream(RutaaAEscribir, FileMode.Create))
+                using (FileStream stream = new FileStream(RutaAEscribir, FileMode.Create))
                 {
                     stream.Write(Datos, 0, Datos.Length);
                     stream.Flush();
@@ -474,8 +468,7 @@ namespace WelvoRix
             _Hoy = _Hoy + _date.Minute.ToString();
 
 
-            var _Token = EncriptarDefault(_Hoy);
-            return _Token;
+            return EncriptarDefault(_Hoy);
         }
 
         public static bool ValToken(string Token)
@@ -527,8 +520,7 @@ namespace WelvoRix
             _date = _date.ToUniversalTime();
 
             var _Hoy = _date.DayOfYear.ToString("000");
-            var _Token = EncriptarDefault(_Hoy);
-            return _Token;
+            return EncriptarDefault(_Hoy);
         }
 
         public static bool ValToken2(string Token)

@@ -257,9 +257,7 @@ namespace WelvoRix
             {
                 // Any failure returns a table with no columns rather than a partly filled one. One
                 // example is a single-line input, where Lines[1] does not exist.
-                DataTable empty = new DataTable();
-                
-                return empty;
+                return new DataTable();
             }
 
             return tbl;

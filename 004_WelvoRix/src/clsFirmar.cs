@@ -12,20 +12,18 @@ namespace WelvoRix
     {
         public static string Encrypt(string data, string Key, string Salt)
         {
-            string vsalt = Salt;
-
             using (MemoryStream msEncrypt = new MemoryStream())
             {
                 using (Aes aesAlg = new AesManaged())
                 {
-                    Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(Key, Encoding.UTF8.GetBytes(vsalt));
+                    Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(Key, Encoding.UTF8.GetBytes(Salt));
                     aesAlg.Key = rfc.GetBytes(16);
                     msEncrypt.Write(BitConverter.GetBytes(aesAlg.IV.Length), 0, 4);
                     msEncrypt.Write(aesAlg.IV, 0, aesAlg.IV.Length);
                     using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, aesAlg.CreateEncryptor(), CryptoStreamMode.Write))
                     {
-                        byte[] encrypted = Encoding.Unicode.GetBytes(data);
-                        csEncrypt.Write(encrypted, 0, encrypted.Length);
+                        byte[] dataBytes = Encoding.Unicode.GetBytes(data);
+                        csEncrypt.Write(dataBytes, 0, dataBytes.Length);
                         csEncrypt.FlushFinalBlock();
                     }
                 }
@@ -36,13 +34,11 @@ namespace WelvoRix
 
         public static string Decrypt(string data, string Key, string Salt)
         {
-            string vsalt = Salt;
-
             using (MemoryStream msDecrypt = new MemoryStream(Convert.FromBase64String(data)))
             {
                 using (Aes aesAlg = new AesManaged())
                 {
-                    Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(Key, Encoding.UTF8.GetBytes(vsalt));
+                    Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(Key, Encoding.UTF8.GetBytes(Salt));
 
                     aesAlg.Key = rfc.GetBytes(16);
                     aesAlg.IV = ReadByteArray(msDecrypt);
@@ -138,8 +134,8 @@ namespace WelvoRix
                     msEncrypt.Write(aesAlg.IV, 0, aesAlg.IV.Length);
                     using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, aesAlg.CreateEncryptor(), CryptoStreamMode.Write))
                     {
-                        byte[] encrypted = Encoding.Unicode.GetBytes(data);
-                        csEncrypt.Write(encrypted, 0, encrypted.Length);
+                        byte[] dataBytes = Encoding.Unicode.GetBytes(data);
+                        csEncrypt.Write(dataBytes, 0, dataBytes.Length);
                         csEncrypt.FlushFinalBlock();
                     }
                 }

@@ -157,7 +157,7 @@ namespace WelvoRix
                     }
                     total = Convert.ToDouble(row["TOTAL"]);
                     if (Operacion == "AVG")
-                        row["TOTAL"] = Convert.ToDouble(total) / (dt.Columns.Count - 2);
+                        row["TOTAL"] = total / (dt.Columns.Count - 2);
 
 
                 }
@@ -333,8 +333,7 @@ namespace WelvoRix
                         return ConstruirTablaDinamicaDateInt(source, Columna, Fila, Valor, conTotalColumna, conTotalFila, prefijo);
                     }
                 }
-                DataTable dt = new DataTable();
-                return dt;
+                return new DataTable();
 
             }
             catch (Exception)
